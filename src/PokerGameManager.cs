@@ -282,6 +282,7 @@ public class PokerGameManager : MonoBehaviour {
      * Start a new state where the player selects which dice to keep (or not).
      */
     public void StartSelectState() {
+        state.SetState(PokerState.State.Select);
         ShowDice(false);
         string msg = playerNames[state.ActivePlayer] + " accepts the bid and rolls";
         Log.Log(msg);

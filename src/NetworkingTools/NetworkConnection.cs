@@ -5,12 +5,6 @@ using System.Text;
 
 namespace NetworkingTools
 {
-    public enum ConnectionStatus
-    {
-        Connecting,
-        Connected,
-        Disconnected,
-    }
     public abstract class NetworkConnection
     {
         public ConnectionStatus Status { get; protected set; }
