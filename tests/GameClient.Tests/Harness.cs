@@ -86,6 +86,15 @@ public abstract class GameTest : IDisposable {
         UntilScene(scene);
         UntilShown("Players: \"2\"");
     }
+
+    /// <summary>Alice owns the room and Bob, played by the test, has joined it.</summary>
+    protected Remote RoomWithBob(string button, string scene) {
+        CreateRoom("Alice", button, scene);
+        var bob = new Remote(server.Port, "Bob");
+        bob.Send("JoinRoom", RoomCode);
+        UntilShown("Ready to start");
+        return bob;
+    }
 }
 
 /// <summary>A second player, played by the test through NetworkingTools like any client.</summary>

@@ -142,10 +142,7 @@ public class JobTests : GameTest {
 
     [Fact]
     public void Job7_PlayTake5() {
-        CreateRoom("Alice", "CreateTake5", "Take5Room");
-        var bob = new Remote(server.Port, "Bob");
-        bob.Send("JoinRoom", RoomCode);
-        UntilShown("Ready to start");
+        var bob = RoomWithBob("CreateTake5", "Take5Room");
         EngineHost.Click("Start");
         UntilScene("Take5");
         bob.Expect("LoadGame");
@@ -182,10 +179,7 @@ public class JobTests : GameTest {
 
     [Fact]
     public void Job8_PlayPoker() {
-        CreateRoom("Alice", "CreatePoker", "PokerRoom");
-        var bob = new Remote(server.Port, "Bob");
-        bob.Send("JoinRoom", RoomCode);
-        UntilShown("Ready to start");
+        var bob = RoomWithBob("CreatePoker", "PokerRoom");
         EngineHost.Click("EndScoreDown");
         UntilShown("EndScore: \"2\"");
         EngineHost.Click("EndScoreDown");
@@ -212,10 +206,7 @@ public class JobTests : GameTest {
 
     [Fact]
     public void PokerBidsAcceptsAndCalls() {
-        CreateRoom("Alice", "CreatePoker", "PokerRoom");
-        var bob = new Remote(server.Port, "Bob");
-        bob.Send("JoinRoom", RoomCode);
-        UntilShown("Ready to start");
+        var bob = RoomWithBob("CreatePoker", "PokerRoom");
         EngineHost.Click("Start");
         UntilShown("Make your bid");
         Bid("111");
