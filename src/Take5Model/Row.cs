@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Take5Model {
 	public class Row {
-		public const int MaxCards = 5;
+		const int MaxCards = 5;
 		List<Card> cards = new List<Card>();
 
 		public int Points {

@@ -8,7 +8,6 @@ namespace UnityEngine {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     public struct Vector3 {
@@ -26,7 +25,6 @@ namespace UnityEngine {
             return From(N.Vector3.Lerp(a.ToNumerics(), b.ToNumerics(), Mathf.Clamp01(t)));
         }
 
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     public struct Quaternion {
@@ -46,7 +44,6 @@ namespace UnityEngine {
             return new Quaternion(N.Quaternion.Lerp(a.q, b.q, Mathf.Clamp01(t)));
         }
 
-        public override string ToString() { return q.ToString(); }
     }
 
     public struct Color {
@@ -64,7 +61,7 @@ namespace UnityEngine {
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static float Clamp01(float f) { return Math.Clamp(f, 0f, 1f); }
+        internal static float Clamp01(float f) { return Math.Clamp(f, 0f, 1f); }
     }
 
     public static class Random {
