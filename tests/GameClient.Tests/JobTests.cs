@@ -252,4 +252,14 @@ public class JobTests : GameTest {
         EngineHost.Click("ListRooms");
         UntilScene("Login");
     }
+
+    [Fact]
+    public void LostConnectionInGameReturnsToLogin() {
+        RoomWithBob("CreatePoker", "PokerRoom");
+        EngineHost.Click("Start");
+        UntilShown("Make your bid");
+        StopServer();
+        EngineHost.Click("Bid");
+        UntilScene("Login");
+    }
 }
