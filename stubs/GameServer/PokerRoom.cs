@@ -5,7 +5,6 @@ using NetworkingTools;
 
 namespace GameServer {
     public class PokerRoom : Room {
-        const int TimeLeftMs = 30000;
         const int NumDice = 3;
         static readonly ParameterSpec[] specs = {
             new ParameterSpec("SetNumPlayers", "InvalidNumPlayers", 2, 7),

@@ -160,13 +160,8 @@ namespace GameServer {
                     break;
                 case "ListRooms":
                     var open = rooms.Values.Where(r => r.Public && r.Open).ToList();
-                    var take5 = open.OfType<Take5Room>().Select(r => r.Code).ToList();
-                    var poker = open.OfType<PokerRoom>().Select(r => r.Code).ToList();
-                    var list = new List<object> { take5.Count };
-                    list.AddRange(take5);
-                    list.Add(poker.Count);
-                    list.AddRange(poker);
-                    Send(p, "RoomCodes", list.ToArray());
+                    Send(p, "RoomCodes", Room.Counted(open.OfType<Take5Room>().Select(r => r.Code))
+                        .Concat(Room.Counted(open.OfType<PokerRoom>().Select(r => r.Code))).ToArray());
                     break;
             }
         }
@@ -203,7 +198,7 @@ namespace GameServer {
                 int value = packet.ReadInt();
                 if (owner && value >= spec.Min && value <= spec.Max && (index != 0 || value >= room.Players.Count)) {
                     room.Parameters[index] = value;
-                    room.ToAll(Packet("GameParameters", room.Parameters.Cast<object>().ToArray()));
+                    room.SendParameters();
                 } else {
                     Send(p, spec.Error);
                 }
@@ -229,6 +224,7 @@ namespace GameServer {
     }
 
     public abstract class Room {
+        protected const int TimeLeftMs = 30000;
         public string Code;
         public bool Public, Playing;
         public readonly List<Player> Players = new List<Player>();
@@ -242,13 +238,19 @@ namespace GameServer {
         }
 
         public void SendState() {
-            var names = new List<object> { Players.Count };
-            names.AddRange(Players.Select(p => p.Name));
-            ToAll(Server.Packet("PlayerNames", names.ToArray()));
-            var icons = new List<object> { Players.Count };
-            icons.AddRange(Players.Select(p => (object)p.Icon));
-            ToAll(Server.Packet("PlayerIcons", icons.ToArray()));
+            ToAll(Server.Packet("PlayerNames", Counted(Players.Select(p => p.Name)).ToArray()));
+            ToAll(Server.Packet("PlayerIcons", Counted(Players.Select(p => (object)p.Icon)).ToArray()));
+            SendParameters();
+        }
+
+        public void SendParameters() {
             ToAll(Server.Packet("GameParameters", Parameters.Cast<object>().ToArray()));
+        }
+
+        /// <summary>The number of items, then the items, as the lists of the protocol go.</summary>
+        public static IEnumerable<object> Counted(IEnumerable<object> items) {
+            var list = items.ToList();
+            return new object[] { list.Count }.Concat(list);
         }
 
         /// <summary>Name and icon of every player, in seat order.</summary>

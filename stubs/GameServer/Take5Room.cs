@@ -7,7 +7,6 @@ using Take5Model;
 
 namespace GameServer {
     public class Take5Room : Room {
-        const int TimeLeftMs = 30000;
         static readonly ParameterSpec[] specs = {
             new ParameterSpec("SetNumPlayers", "InvalidNumPlayers", 2, 7),
             new ParameterSpec("SetNumCards", "InvalidNumCards", 1, 10),
@@ -36,7 +35,7 @@ namespace GameServer {
                 Server.Send(p, "ClientID", i);
                 Server.Send(p, "StartGame", new object[] { n }.Concat(Seats()).ToArray());
                 foreach (var card in firstCards) Server.Send(p, "NewRow", card.value);
-                Server.Send(p, "DealCards", new object[] { hands[i].Count }.Concat(hands[i].Cast<object>()).ToArray());
+                Server.Send(p, "DealCards", Counted(hands[i].Cast<object>()).ToArray());
                 Server.Send(p, "TimeLeft", TimeLeftMs);
             }
             chosen = Enumerable.Repeat(-1, n).ToArray();
