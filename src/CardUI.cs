@@ -83,9 +83,9 @@ public class CardUI : MonoBehaviour {
 		int top = Mathf.Min(3, this.Points);
 		int mid = Mathf.Min(2, this.Points - 3);
 		int bottom = Mathf.Min(2, this.Points - 5);
-		CreateRow(top, -2);
-		CreateRow(mid, -5);
-		CreateRow(bottom, 1);
+		CreateRow(top, 1);
+		CreateRow(mid, -2);
+		CreateRow(bottom, -5);
 	}
 
 	private void CreateRow(int rowOffset, float yOffset) {

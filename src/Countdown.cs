@@ -64,6 +64,7 @@ public class Countdown : MonoBehaviour {
 			if (nowSec != lastTimeSec) {
 				SetText(nowSec);
 			}
+			counting = msLeft > 0;
 		}
 	}
 }

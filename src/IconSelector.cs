@@ -75,7 +75,7 @@ public class IconSelector : MonoBehaviour
 		    // Offsets centre the grid: with 10 columns, column 0 sits 4.5 widths left of centre
 		    // and column 9 sits 4.5 widths right.
 		    canvasImages[i].anchoredPosition = new Vector2((-(columns- 1) / 2.0f + dx) * imageWidth,
-			    				      (-(rows - 1) / 2.0f + dy) * imageHeight);
+			    				      ((rows - 1) / 2.0f - dy) * imageHeight);
 												   
 								        
 		    // Centre anchors make anchoredPosition measure from the parent's centre, matching the
