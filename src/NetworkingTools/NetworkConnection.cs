@@ -185,7 +185,7 @@ namespace NetworkingTools
             try
             {
                 NetworkStream stream = socket.GetStream();
-                stream.WriteTimeout = 1;
+                stream.WriteTimeout = 1000;
 
                 if (stream.CanWrite)
                 {

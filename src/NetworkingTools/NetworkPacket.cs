@@ -202,7 +202,8 @@ namespace NetworkingTools
             }
             StringBuilder sb = new StringBuilder();
             sb.Append(header)
-;            StartReading();
+;            BinaryReader kept = reader;
+            StartReading();
             bool firstByteRead = false;
             try
             {
@@ -241,6 +242,14 @@ namespace NetworkingTools
             catch(Exception)
             {
                 return "SerialPacket: " + header + " corrupted contents!";
+            }
+            finally
+            {
+                // A packet that was being read goes on where it was before it was logged.
+                if (kept != null)
+                {
+                    reader = kept;
+                }
             }
         }
     }
