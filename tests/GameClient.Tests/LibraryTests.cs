@@ -15,7 +15,7 @@ public class LibraryTests {
     }
 
     [Fact]
-    public void Job10_Take5Rules() {
+    public void Take5Rules() {
         Assert.Equal(new[] { 1, 2, 3, 5, 7 }, new[] { 1, 5, 10, 11, 55 }.Select(v => new Card(v).points));
 
         var row = RowOf(10, 20, 30, 40, 50);
@@ -79,7 +79,7 @@ public class LibraryTests {
     }
 
     [Fact]
-    public void Job10_PokerModel() {
+    public void PokerModel() {
         var state = new PokerStateChanger(2, 3, 6);
         state.SetDie(0, 5);
         state.SetDie(1, 1);
@@ -110,7 +110,7 @@ public class LibraryTests {
     }
 
     [Fact]
-    public void Job10_SerialPacketAndTcpConnection() {
+    public void SerialPacketAndTcpConnection() {
         var sent = new SerialPacket("Hello").AddInt(7).AddString("abc").AddFloat(1.5f).Serialize();
         var read = new SerialPacket(sent.Data);
         Assert.Equal("Hello", read.Header);

@@ -4,10 +4,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>One test a job of the client, through the example's scenes, and the error paths.</summary>
-public class JobTests : GameTest {
+/// <summary>What the client does, through the example's scenes, and the error paths.</summary>
+public class ClientTests : GameTest {
     [Fact]
-    public void Job1_LogInOpensTheLobby() {
+    public void LogInOpensTheLobby() {
         LogIn("Alice");
         Assert.Contains("CreateTake5", Screen);
     }
@@ -39,7 +39,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job2_CreatePrivateRoom() {
+    public void CreatePrivateRoom() {
         LogIn("Alice");
         EngineHost.Click("Public");
         EngineHost.Click("CreatePoker");
@@ -53,7 +53,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job3_JoinRoomByCode() {
+    public void JoinRoomByCode() {
         var bob = new Remote(server.Port, "Bob");
         bob.Send("CreateRoom", 1);
         string code = bob.Expect("RoomJoined").ReadString();
@@ -86,7 +86,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job4_ListOpenRooms() {
+    public void ListOpenRooms() {
         LogIn("Alice");
         EngineHost.Click("ListRooms");
         UntilShown("No open rooms available");
@@ -106,7 +106,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job5_WaitInRoom() {
+    public void WaitInRoom() {
         CreateRoom("Alice", "CreateTake5", "Take5Room");
         UntilShown("Tip: \"Waiting for more players\"");
         var output = Console.Out;
@@ -127,7 +127,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job6_RunRoomAsOwner() {
+    public void RunRoomAsOwner() {
         CreateRoom("Alice", "CreateTake5", "Take5Room");
         EngineHost.Click("PlayersUp");
         UntilShown("Players: \"3\"");
@@ -141,7 +141,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job7_PlayTake5() {
+    public void PlayTake5() {
         var bob = RoomWithBob("CreateTake5", "Take5Room");
         EngineHost.Click("Start");
         UntilScene("Take5");
@@ -178,7 +178,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job8_PlayPoker() {
+    public void PlayPoker() {
         var bob = RoomWithBob("CreatePoker", "PokerRoom");
         EngineHost.Click("EndScoreDown");
         UntilShown("EndScore: \"2\"");
@@ -246,7 +246,7 @@ public class JobTests : GameTest {
     }
 
     [Fact]
-    public void Job9_LostConnectionReturnsToLogin() {
+    public void LostConnectionReturnsToLogin() {
         LogIn("Alice");
         StopServer();
         EngineHost.Click("ListRooms");
