@@ -201,8 +201,8 @@ namespace NetworkingTools
                 return "SerialPacket: " + header + " (busy writing)";
             }
             StringBuilder sb = new StringBuilder();
-            sb.Append(header)
-;            BinaryReader kept = reader;
+            sb.Append(header);
+            BinaryReader kept = reader;
             StartReading();
             bool firstByteRead = false;
             try
