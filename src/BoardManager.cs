@@ -87,13 +87,13 @@ public class BoardManager : MonoBehaviour {
     /// Clicks are ignored while selection is disabled; otherwise the previous row is unhighlighted
     /// first so only one row is ever selected.
     /// </summary>
-    private void SelectRow(RowManager rowMan) {
+    private void SelectRow(RowManager rowManager) {
         if (canSelect) {
             DeselectRow();
-            selectedRow = rowMan;
+            selectedRow = rowManager;
             selectedRow.Select(true);
             if (OnRowSelect != null) {
-                OnRowSelect(GetRowIndex(rowMan));
+                OnRowSelect(GetRowIndex(rowManager));
             }
         }
     }

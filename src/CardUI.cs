@@ -88,14 +88,14 @@ public class CardUI : MonoBehaviour {
 		CreateRow(bottom, -5);
 	}
 
-	private void CreateRow(int rowOffset, float yOffset) {
-		if (rowOffset <= 0) {
+	private void CreateRow(int numIcons, float yOffset) {
+		if (numIcons <= 0) {
 			return;
 		}
-		for (int i = 0; i < rowOffset; i++) {
+		for (int i = 0; i < numIcons; i++) {
 			GameObject obj = Instantiate(ImagePrefab, CardFront.transform);
 			// Icons are centered on the row, 3 units apart: for 3 icons, x = -3, 0, 3.
-			obj.GetComponent<RectTransform>().localPosition = new Vector3((i - (rowOffset-1) / 2f) * 3, yOffset, 0);
+			obj.GetComponent<RectTransform>().localPosition = new Vector3((i - (numIcons-1) / 2f) * 3, yOffset, 0);
 			createdImages.Add(obj);
 		}
 	}
